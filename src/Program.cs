@@ -1,0 +1,17 @@
+namespace LudumDareGame21
+{
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        static void Main(string[] args)
+        {
+            // using disposes the game and its graphics resources once Run returns after Exit.
+            using (Game1 game = new Game1())
+            {
+                game.Run();
+            }
+        }
+    }
+}
