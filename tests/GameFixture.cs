@@ -17,7 +17,6 @@ namespace LudumDareGame21.Tests
     /// </summary>
     public sealed class GameFixture : IDisposable
     {
-        public const float Elapsed = 1 / 60f;
         static readonly GameTime Time = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1 / 60.0));
 
         readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
@@ -141,7 +140,8 @@ namespace LudumDareGame21.Tests
         }
 
         /// <summary>
-        /// One update of a level as Game1 gives it: input read first, the window active.
+        /// One update of a level as Game1 gives it: input read first, elapsed taken from the game time,
+        /// the window active.
         /// </summary>
         public void Step(Level level, int frames = 1)
         {
@@ -149,7 +149,7 @@ namespace LudumDareGame21.Tests
             {
                 PumpEvents();
                 InputManager.Update();
-                level.Update(Time, Elapsed, true);
+                level.Update(Time, (float)Time.ElapsedGameTime.TotalSeconds, true);
             }
         }
 
