@@ -94,6 +94,7 @@ namespace LudumDareGame21
                     {
                         // Restart always builds a fresh level with the same second argument used
                         // from the menu.
+                        level.Dispose();
                         level = null;
                         level = new Level(Services, 0);
                     }
@@ -136,6 +137,7 @@ namespace LudumDareGame21
             {
                 if (InputManager.IsMouseButtonTriggered("Left"))
                 {
+                    level.Dispose();
                     level = null;
                     state = GameState.Menu;
                 }
