@@ -39,8 +39,6 @@ namespace LudumDareGame21
 
         public void Draw(SpriteBatch spriteBatch, float elapsed)
         {
-            bool test = true;
-
             switch (this.HasHit)
             {
                 case false:
@@ -48,7 +46,7 @@ namespace LudumDareGame21
                     break;
                 // When HasHit is true the break animation plays and advances; the unbroken texture
                 // is no longer drawn.
-                case true when HasHit == test:
+                case true:
                     BreakTexture.DrawFrame(spriteBatch, this.Position, Color.White, elapsed, false);
                     break;
             }         
