@@ -61,7 +61,6 @@ namespace LudumDareGame21
                 case true:
                     BreakTexture.DrawFrame( spriteBatch, Position, Color.White, elapsed, false );
                     break;
-                default: break;
             }
 
 
