@@ -15,7 +15,7 @@ namespace LudumDareGame21
 
         public Cursor(Level level)
         {
-            Position = new Vector2(400, 300); ;
+            Position = new Vector2(400, 300);
             Mouse.SetPosition(400, 300);
             BasicCursor = level.Content.Load<Texture2D>("Sprites/BasicCursor");
         }

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using State = Microsoft.Xna.Framework.Input.GamePadState;
 
 namespace LudumDareGame21
 {
