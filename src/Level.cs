@@ -197,7 +197,7 @@ namespace LudumDareGame21
             if ( ObstacleInterval <= 0 )
             {
                 ObstacleList.Add( new Obstacle( 0, PlayBounds.Bottom, this ) );
-                // Next.Next(2, 6) is exclusive at the top, giving a whole number from 2 to 5
+                // Random.Next(2, 6) is exclusive at the top, giving a whole number from 2 to 5
                 // seconds.
                 ObstacleInterval = Game1.random.Next( 2, 6 );
             }
@@ -291,8 +291,8 @@ namespace LudumDareGame21
                     }
                 }
 
-                // Removed when faded out or past the right edge of the 800-pixel screen.
-                if ( EnemyList[i].color.A <= 0 || EnemyList[i].Position.X > 800 )
+                // Removed when faded out or past the right edge of the play area.
+                if ( EnemyList[i].color.A <= 0 || EnemyList[i].Position.X > PlayBounds.Right )
                 {
                     EnemyList.RemoveAt( i-- );
                 }
@@ -365,7 +365,6 @@ namespace LudumDareGame21
             {
                 spriteBatch.Draw( PauseScreen, new Vector2( 400, 300 ), null, Color.White, 0, new Vector2( 150, 100 ), 1, SpriteEffects.None, 0 );
                 string message = "Press escape again to resume.\nPress 'R' to restart.\nOr press Enter to quit.";
-                Vector2 MessageOrigin = Font.MeasureString( message ) / 2;
                 spriteBatch.DrawString( Font, message, new Vector2( 260, 275 ), Color.White, 0, Vector2.Zero, 0.5f, SpriteEffects.None, 0 );
             }
 
